@@ -44,6 +44,9 @@ public partial class User_Magazine_MagazContent : System.Web.UI.Page
             if (Request.QueryString["pi"] != null)
             {
                 string pi = Request.QueryString["pi"];
+                maga = umaga.GetSelectById(id);
+                maga.MagPic = pi;
+                umaga.GetUpdata(maga);
                 Response.Write("<script>alert('设置成功！');</script>");
             }
 
@@ -103,7 +106,7 @@ public partial class User_Magazine_MagazContent : System.Web.UI.Page
         DL_ShowMaga.DataSource = PDS;
         DL_ShowMaga.DataBind();
         Num = PDS.Count.ToString();
-        Allnum.Text = PDS.Count.ToString();//图片总数
+        Allnum.Text = PDS.DataSourceCount.ToString();//图片总数
         int sumpage, nowpage, downpage, uppage;
 
         sumpage = PDS.PageCount;//页面总数
@@ -150,7 +153,7 @@ public partial class User_Magazine_MagazContent : System.Web.UI.Page
     }
     protected void DropDownList1_SelectedIndexChanged(object sender, EventArgs e)
     {
-        Response.Redirect("?Currentpage=" + DropDownList1.Text + "&id=" + id);
+        Response.Redirect("MagazContent.aspx?Currentpage=" + DropDownList1.Text + "&id=" + id);
     }
     public string GetPic(string path)
     {
@@ -211,7 +214,7 @@ public partial class User_Magazine_MagazContent : System.Web.UI.Page
         DataTable dapicp = umaga.Sel(id);
         XmlDocument xmldoc = new XmlDocument();
         xmldoc.XmlResolver = null;
-        string fileloc = Request.PhysicalApplicationPath + "ClientBin\\Magazine\\" + ull.GetLogin().UserID + "\\" + dapicp.Rows[0]["MagName"] + "\\FileName.xml";
+        string fileloc = Request.PhysicalApplicationPath + dapicp.Rows[0]["Url"] + "\\FileName.xml";
         xmldoc.Load(fileloc);
         XmlNode rot = xmldoc.DocumentElement;
         XmlNodeList nl = xmldoc.GetElementsByTagName("project");

@@ -112,13 +112,13 @@ namespace EvreTix.WebSite.User.UserZone.Pic
             XmlDocument xmldoc = new XmlDocument();
             xmldoc.XmlResolver = null;
             DataTable dapicp = umaga.Sel(id);
-            xmldoc.Load(this.Request.PhysicalApplicationPath + "ClientBin\\Magazine\\" + ubll.GetLogin().UserID + "\\" + dapicp.Rows[0]["MagName"] + "\\FileName.xml");
+            xmldoc.Load(this.Request.PhysicalApplicationPath + dapicp.Rows[0]["Url"] + "\\FileName.xml");
             XmlElement project = xmldoc.CreateElement("", "project", "");
             XmlText ChildNode = xmldoc.CreateTextNode("");
             project.AppendChild(ChildNode);
             project.SetAttribute("name", "", picname);
             xmldoc.ChildNodes.Item(1).AppendChild(project);
-            xmldoc.Save(this.Request.PhysicalApplicationPath + "ClientBin\\Magazine\\" + ubll.GetLogin().UserID + "\\" + dapicp.Rows[0]["MagName"] + "\\FileName.xml");  //保存修改之后的XML文件 
+            xmldoc.Save(this.Request.PhysicalApplicationPath + dapicp.Rows[0]["Url"] + "\\FileName.xml");  //保存修改之后的XML文件 
         }
 
     }
