@@ -11,15 +11,15 @@ public class LoginTests
     {
         var site = new Site();
         string name = Site.NewUser();
-        var login = new Uri("http://127.0.0.1:8080/");
+        var root = new Uri("http://127.0.0.1:8080/");
         var wrong = site.Post("/user/login.aspx", new() { ["txtUserName"] = name, ["txtPassword"] = "bad", ["btnLogin"] = "登录" });
         Assert.Contains("alert('用户名或密码错误！')", wrong.Body);
-        Assert.Null(site.Cookies.GetCookies(login)[".MONOAUTH"]);
+        Assert.Null(site.Cookies.GetCookies(root)[".MONOAUTH"]);
 
         var right = site.Post("/user/login.aspx", new() { ["txtUserName"] = name, ["txtPassword"] = "pw", ["btnLogin"] = "登录" });
         Assert.Equal(HttpStatusCode.Found, right.Status);
         Assert.Equal("/User/Magazine/AddMagazine.aspx", right.Location);
-        Assert.NotNull(site.Cookies.GetCookies(login)[".MONOAUTH"]);
+        Assert.NotNull(site.Cookies.GetCookies(root)[".MONOAUTH"]);
     }
 }
 
