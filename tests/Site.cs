@@ -90,7 +90,7 @@ public class Site
     {
         var page = Post("/User/Magazine/AddMagazPic.aspx", new() { ["txtCategName"] = name, ["isOpen"] = "1", ["isRepeat"] = "1", ["butEnter"] = "保存" });
         Assert.Contains("创建成功！", page.Body);
-        return int.Parse(Sql($"SELECT ID FROM UserMagazine WHERE UserID={UserID} AND MagName='{name}'"));
+        return int.Parse(Sql($"SELECT ID FROM UserMagazine WHERE UserID={UserID} AND MagName='{name.Replace("'", "''")}'"));
     }
 
     // uploads files (field name → client file name) through UpPic.aspx

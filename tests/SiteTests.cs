@@ -16,7 +16,7 @@ public class LoginTests
         Assert.Contains("alert('用户名或密码错误！')", wrong.Body);
         Assert.Null(site.Cookies.GetCookies(root)[".MONOAUTH"]);
 
-        var right = site.Post("/user/login.aspx", new() { ["txtUserName"] = name, ["txtPassword"] = "pw", ["btnLogin"] = "登录" });
+        var right = site.Post("/user/login.aspx?ReturnUrl=http%3a%2f%2fexample.com%2f", new() { ["txtUserName"] = name, ["txtPassword"] = "pw", ["btnLogin"] = "登录" });
         Assert.Equal(HttpStatusCode.Found, right.Status);
         Assert.Equal("/User/Magazine/AddMagazine.aspx", right.Location);
         Assert.NotNull(site.Cookies.GetCookies(root)[".MONOAUTH"]);
@@ -35,6 +35,12 @@ public class MagazineTests
 
         site.CreateMagazine("春天");
         site.CreateMagazine("夏天的海");
+        var slash = site.Post("/User/Magazine/AddMagazPic.aspx", new() { ["txtCategName"] = "春/夏", ["butEnter"] = "保存" });
+        Assert.Contains("alert('杂志名不能含有路径！')", slash.Body);
+        var again = site.Post("/User/Magazine/AddMagazPic.aspx", new() { ["txtCategName"] = "春天", ["butEnter"] = "保存" });
+        Assert.Contains("alert('杂志名已存在！')", again.Body);
+        Assert.Equal("2", Site.Sql($"SELECT count(*) FROM UserMagazine WHERE UserID={site.UserID}"));
+        Assert.False(Directory.Exists(site.Folder("春")));
         foreach (string name in new[] { "春天", "夏天的海" })
         {
             string xml = File.ReadAllText(Path.Combine(site.Folder(name), "FileName.xml"));
@@ -67,13 +73,14 @@ public class MagazineTests
 
         var saved = site.Post(url, new()
         {
-            ["txtCategName"] = "新旅行", ["TB_Introduction"] = "新简介", ["musicurl"] = "b.mp3", ["magazineclass"] = "风景",
+            ["txtCategName"] = "新旅行", ["TB_Introduction"] = "新简介", ["musicurl"] = "b&c.mp3", ["magazineclass"] = "风景",
             ["isOpen"] = "1", ["isRepeat"] = "0", ["butEnter"] = "保存"
         });
         Assert.Contains("修改成功！", saved.Body);
         Assert.Contains(">新旅行</a>", site.Get("/User/Magazine/AddMagazine.aspx").Body);
         form = site.Get(url).Body;
-        Assert.Contains("value=\"b.mp3\"", form);
+        Assert.Contains("value=\"b&amp;c.mp3\"", form);
+        Assert.Contains("当前背景音乐：b&amp;c.mp3<", site.Get("/User/Magazine/MagazContent.aspx?id=" + id).Body);
         Assert.Contains("name=\"isRepeat\" value=\"0\" checked=\"checked\"", form);
     }
 
@@ -96,10 +103,13 @@ public class PictureTests
 
         var site = Site.SignedIn();
         int id = site.CreateMagazine("相册");
-        var page = site.Upload(id, new() { ["UpPic1"] = "a.gif", ["UpPic3"] = @"C:\pics\b.png" });
+        Assert.Contains("alert('只能上传jpg、png、gif、bmp图片！')", site.Upload(id, new() { ["UpPic1"] = "a.gif", ["UpPic2"] = "notes.txt" }).Body);
+        Assert.Single(Directory.GetFiles(site.Folder("相册")));
+        var page = site.Upload(id, new() { ["UpPic1"] = "a.gif", ["UpPic2"] = "sub/c.gif", ["UpPic3"] = @"C:\pics\b.png" });
         Assert.Equal("MagazContent.aspx?id=" + id, page.Location.Split('/').Last());
         Assert.True(File.Exists(Path.Combine(site.Folder("相册"), "a.gif")));
         Assert.True(File.Exists(Path.Combine(site.Folder("相册"), "b.png")));
+        Assert.True(File.Exists(Path.Combine(site.Folder("相册"), "c.gif")));
         string xml = File.ReadAllText(Path.Combine(site.Folder("相册"), "FileName.xml"));
         Assert.Contains("<project name=\"a.gif\">", xml);
         Assert.Contains("<project name=\"b.png\">", xml);
@@ -107,7 +117,7 @@ public class PictureTests
         string content = Content(site, id);
         Assert.Contains($"/ClientBin/Magazine/{site.UserID}/相册/a.gif", content);
         Assert.Contains($"/ClientBin/Magazine/{site.UserID}/相册/b.png", content);
-        Assert.Contains("<span id=\"Allnum\">2</span>", content);
+        Assert.Contains("<span id=\"Allnum\">3</span>", content);
     }
 
     [Fact]
@@ -125,10 +135,10 @@ public class PictureTests
     {
         var site = Site.SignedIn();
         int id = site.CreateMagazine("封面");
-        site.Upload(id, new() { ["UpPic1"] = "cover.png" });
+        site.Upload(id, new() { ["UpPic1"] = "Tom's cover.png" });
         string link = Regex.Match(Content(site, id), "<a href=(MagazContent.aspx[^ ]+) >设为封面").Groups[1].Value;
         Assert.Contains("设置成功！", site.Get("/User/Magazine/" + link).Body);
-        Assert.Contains($"<img src='/ClientBin/Magazine/{site.UserID}/封面/cover.png'", site.Get("/User/Magazine/AddMagazine.aspx").Body);
+        Assert.Contains($"<img src='/ClientBin/Magazine/{site.UserID}/封面/Tom&#39;s cover.png'", site.Get("/User/Magazine/AddMagazine.aspx").Body);
     }
 
     [Fact]
@@ -162,13 +172,33 @@ public class PictureTests
     }
 
     [Fact]
+    public void OtherUsersMagazineIsRefused()
+    {
+        var owner = Site.SignedIn();
+        int id = owner.CreateMagazine("私人");
+        owner.Upload(id, new() { ["UpPic1"] = "a.gif" });
+        var other = Site.SignedIn();
+        string url = "/User/Magazine/MagazContent.aspx?id=" + id;
+        foreach (var page in new[] {
+            other.Post("/User/Magazine/AddMagazPic.aspx?id=" + id, new() { ["txtCategName"] = "改名", ["isOpen"] = "1", ["isRepeat"] = "1", ["butEnter"] = "保存" }),
+            other.Upload(id, new() { ["UpPic1"] = "b.gif" }),
+            other.Get(url + "&pi=a.gif"),
+            other.Post(url, new(), "DL_ShowMaga$ctl00$LB_Del"),
+            other.Post(url, new() { ["delet"] = "删除杂志" }) })
+            Assert.Contains("alert('无权操作该杂志！')", page.Body);
+        Assert.Equal("私人|", Site.Sql("SELECT MagName || '|' || MagPic FROM UserMagazine WHERE ID=" + id));
+        Assert.Equal(["FileName.xml", "a.gif"], Directory.GetFiles(owner.Folder("私人")).Select(Path.GetFileName).Order(StringComparer.Ordinal));
+    }
+
+    [Fact]
     public void ViewerOpensOnlyWithOddPictureCount()
     {
         var site = Site.SignedIn();
-        int id = site.CreateMagazine("画册");
+        int id = site.CreateMagazine("Tom's 画册");
         site.Upload(id, new() { ["UpPic1"] = "a.gif" });
-        string viewer = $"/SlPage.aspx?Content=UserID={site.UserID}|MagazineName=画册&id={id}&Num=1";
-        Assert.Contains("window.open('" + viewer + "')", Content(site, id));
+        string viewer = $"/SlPage.aspx?Content=UserID={site.UserID}|MagazineName=Tom\\u0027s 画册&id={id}&Num=1";
+        Assert.Contains("onclick=\"window.open('" + viewer + "')\"", Content(site, id));
+        Assert.Contains(">Tom&#39;s 画册</a>", site.Get("/User/Magazine/AddMagazine.aspx").Body);
         var scan = site.Post("/User/Magazine/AddMagazine.aspx", new(), "DL_MagaPic$ctl00$LB_Scan");
         Assert.Contains("<script>window.open('" + viewer + "');</script>", scan.Body);
 

@@ -17,6 +17,11 @@ public partial class user_login : System.Web.UI.Page
         //票据中存UserID，回到ReturnUrl，否则到我的杂志
         FormsAuthentication.SetAuthCookie(uinfo.UserID.ToString(), false);
         string returnUrl = Request.QueryString["ReturnUrl"];
-        Response.Redirect(string.IsNullOrEmpty(returnUrl) ? "~/User/Magazine/AddMagazine.aspx" : returnUrl);
+        //只回到本站的地址
+        if (string.IsNullOrEmpty(returnUrl) || !returnUrl.StartsWith("/") || returnUrl.StartsWith("//") || returnUrl.StartsWith("/\\"))
+        {
+            returnUrl = "~/User/Magazine/AddMagazine.aspx";
+        }
+        Response.Redirect(returnUrl);
     }
 }

@@ -93,6 +93,11 @@ public partial class User_Magazine_AddMagazPic : System.Web.UI.Page
         {
             //不是新建,修改数据库即可
             M_Usermagazine mu = umaga.GetSelectById(DataConverter.CLng(id));
+            if (mu.UserID != uinfo.UserID)
+            {
+                Response.Write("<script>alert('无权操作该杂志！');</script>");
+                return;
+            }
             magaz.UserID = mu.UserID;
             magaz.MagName = Request["txtCategName"];
             magaz.MagPic = mu.MagPic;
@@ -111,6 +116,17 @@ public partial class User_Magazine_AddMagazPic : System.Web.UI.Page
         }
         else
         {
+            //杂志名用作目录名
+            if (txtCategName.Text.IndexOfAny(new char[] { '/', '\\' }) >= 0 || txtCategName.Text.Trim('.') == "")
+            {
+                Response.Write("<script>alert('杂志名不能含有路径！');</script>");
+                return;
+            }
+            if (Directory.Exists(bsp + "Magazine" + "\\" + uinfo.UserID + "\\" + txtCategName.Text))
+            {
+                Response.Write("<script>alert('杂志名已存在！');</script>");
+                return;
+            }
             magaz.UserID = uinfo.UserID;
             magaz.MagName = txtCategName.Text;
             magaz.MagPic = "";

@@ -98,7 +98,7 @@ public partial class User_Magazine_AddMagazine : System.Web.UI.Page
         if (e.CommandName == "Scan")
         {
             userid = ull.GetLogin().UserID.ToString();
-            Response.Write("<script>window.open('/SlPage.aspx?Content=UserID=" + userid + "|MagazineName=" + gettable.Rows[0]["MagName"].ToString() + "&id=" + ids + "&Num=" + Num + "');</script>");
+            Response.Write("<script>window.open('/SlPage.aspx?Content=UserID=" + userid + "|MagazineName=" + HttpUtility.JavaScriptStringEncode(gettable.Rows[0]["MagName"].ToString()) + "&id=" + ids + "&Num=" + Num + "');</script>");
         }
     }
 

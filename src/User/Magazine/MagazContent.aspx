@@ -4,11 +4,11 @@
 <head runat="server"><meta charset="utf-8" /><title>杂志内容</title></head>
 <body>
 <form id="form1" runat="server">
-    杂志：<%= name %> <asp:Label ID="L_Name" runat="server" />
+    杂志：<%: name %> <asp:Label ID="L_Name" runat="server" />
     <span id="ViewLab" runat="server"></span>
     <asp:DataList ID="DL_ShowMaga" runat="server" RepeatColumns="5" OnItemCommand="DL_ShowMaga_ItemCommand">
         <ItemTemplate>
-            <img src='<%# GetPic(Eval("name").ToString()) %>' width="100" alt="" />
+            <img src='<%# HttpUtility.HtmlEncode(GetPic(Eval("name").ToString())) %>' width="100" alt="" />
             <%# ShowDivStr(Eval("fullname").ToString()) %>
             <asp:LinkButton ID="LB_Del" runat="server" CommandName="Del" CommandArgument='<%# "/" + Eval("name") %>' Text="删除" />
         </ItemTemplate>

@@ -45,7 +45,12 @@ public partial class User_Magazine_MagazContent : System.Web.UI.Page
             {
                 string pi = Request.QueryString["pi"];
                 maga = umaga.GetSelectById(id);
-                maga.MagPic = pi;
+                if (maga.UserID != userid)
+                {
+                    Response.Write("<script>alert('无权操作该杂志！');</script>");
+                    return;
+                }
+                maga.MagPic = maga.Url + "/" + Path.GetFileName(pi);
                 umaga.GetUpdata(maga);
                 Response.Write("<script>alert('设置成功！');</script>");
             }
@@ -59,7 +64,7 @@ public partial class User_Magazine_MagazContent : System.Web.UI.Page
         else
         {
             string musname = dat.Rows[0]["MusicUrl"].ToString();
-            L_Name.Text = "当前背景音乐：" + musname;
+            L_Name.Text = "当前背景音乐：" + HttpUtility.HtmlEncode(musname);
         }
         string paths = dat.Rows[0]["Url"].ToString();
         paths = Request.PhysicalApplicationPath + paths;
@@ -70,9 +75,9 @@ public partial class User_Magazine_MagazContent : System.Web.UI.Page
         }
         else
         {
-            ViewLab.InnerHtml = " <input type='button' name='View_btn' value='浏览杂志' id='View_btn' class='btn btn-primary' onclick=window.open('/SlPage.aspx?Content=UserID="
-                + dat.Rows[0]["UserID"].ToString() + "|MagazineName=" + dat.Rows[0]["MagName"].ToString() + "&id=" + dat.Rows[0]["ID"].ToString()
-                + "&Num=" + dt.Rows.Count + "') />";
+            ViewLab.InnerHtml = " <input type='button' name='View_btn' value='浏览杂志' id='View_btn' class='btn btn-primary' onclick=\"window.open('/SlPage.aspx?Content=UserID="
+                + dat.Rows[0]["UserID"].ToString() + "|MagazineName=" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(dat.Rows[0]["MagName"].ToString())) + "&id=" + dat.Rows[0]["ID"].ToString()
+                + "&Num=" + dt.Rows.Count + "')\" />";
         }
     }
     protected void BindMaga()
@@ -165,6 +170,11 @@ public partial class User_Magazine_MagazContent : System.Web.UI.Page
     {
         //删除杂志就是删除杂志文件夹（就可以了）
         DataTable dapicp = umaga.Sel(id);
+        if (DataConverter.CLng(dapicp.Rows[0]["UserID"]) != ull.GetLogin().UserID)
+        {
+            Response.Write("<script>alert('无权操作该杂志！');</script>");
+            return;
+        }
         url = dapicp.Rows[0]["Url"].ToString();
         string rut = Request.PhysicalApplicationPath + url;
         string[] filename = Directory.GetFiles(rut);
@@ -191,7 +201,7 @@ public partial class User_Magazine_MagazContent : System.Web.UI.Page
         picpath = pa;
         pa = pa.Replace(this.Request.PhysicalApplicationPath, "");
         pa = pa.Replace("\\", "/");
-        string str = "<div class=menuitems><a href=MagazContent.aspx?id=" + id + "&pi=" + pa + " >设为封面</a></div>";
+        string str = "<div class=menuitems><a href=MagazContent.aspx?id=" + id + "&pi=" + HttpUtility.UrlEncode(pa) + " >设为封面</a></div>";
         return str;
     }
 
@@ -199,6 +209,11 @@ public partial class User_Magazine_MagazContent : System.Web.UI.Page
     {
         string picpath = e.CommandArgument.ToString().Replace("\\", "/");
         DataTable gettable = umaga.Sel(id);
+        if (DataConverter.CLng(gettable.Rows[0]["UserID"]) != ull.GetLogin().UserID)
+        {
+            Response.Write("<script>alert('无权操作该杂志！');</script>");
+            return;
+        }
         url = gettable.Rows[0]["Url"].ToString();
         if (e.CommandName == "Del")
         {

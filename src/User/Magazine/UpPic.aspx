@@ -4,7 +4,7 @@
 <head runat="server"><meta charset="utf-8" /><title>上传图片</title></head>
 <body>
 <form id="form1" runat="server" enctype="multipart/form-data">
-    上传图片到杂志：<%= name %><br />
+    上传图片到杂志：<%: name %><br />
     <input type="file" id="UpPic1" runat="server" /><br />
     <input type="file" id="UpPic2" runat="server" /><br />
     <input type="file" id="UpPic3" runat="server" /><br />

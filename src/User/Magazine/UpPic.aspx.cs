@@ -52,6 +52,20 @@ namespace EvreTix.WebSite.User.UserZone.Pic
             string jpamag = string.Empty;
             SaveAsFile saf = new SaveAsFile();
             DataTable gettable = umaga.Sel(id);
+            if (DataConverter.CLng(gettable.Rows[0]["UserID"]) != currentUser)
+            {
+                Response.Write("<script>alert('无权操作该杂志！');</script>");
+                return;
+            }
+            //只保存图片
+            foreach (HtmlInputFile up in new HtmlInputFile[] { UpPic1, UpPic2, UpPic3, UpPic4, UpPic5 })
+            {
+                if (up.Value != "" && Array.IndexOf(new string[] { ".jpg", ".png", ".gif", ".bmp" }, System.IO.Path.GetExtension(up.Value).ToLower()) < 0)
+                {
+                    Response.Write("<script>alert('只能上传jpg、png、gif、bmp图片！');</script>");
+                    return;
+                }
+            }
             jpamag = gettable.Rows[0]["Url"].ToString();  //数据库中指定保存的地址
             jpamag = this.Request.PhysicalApplicationPath + jpamag;
             //以下进行文件保存
@@ -59,7 +73,7 @@ namespace EvreTix.WebSite.User.UserZone.Pic
             {
                 string filePath1 = UpPic1.PostedFile.FileName;  //获得该文件的绝对路径名    
                 int start1 = filePath1.LastIndexOf("\\");        // 获取文件名的起始位置
-                string fileName1 = filePath1.Substring(start1 + 1);   //获取文件名
+                string fileName1 = System.IO.Path.GetFileName(filePath1.Substring(start1 + 1));   //获取文件名
                 string path1 = jpamag + "\\" + fileName1;  //文件保存位置
                 UpPic1.PostedFile.SaveAs(path1);
                 WriteToXML(fileName1);
@@ -68,7 +82,7 @@ namespace EvreTix.WebSite.User.UserZone.Pic
             {
                 string filePath2 = UpPic2.PostedFile.FileName;  //获得该文件的绝对路径名    
                 int start2 = filePath2.LastIndexOf("\\");        // 获取文件名的起始位置
-                string fileName2 = filePath2.Substring(start2 + 1);   //获取文件名
+                string fileName2 = System.IO.Path.GetFileName(filePath2.Substring(start2 + 1));   //获取文件名
                 string path2 = jpamag + "\\" + fileName2;  //文件保存位置
                 UpPic2.PostedFile.SaveAs(path2);
                 WriteToXML(fileName2);
@@ -77,7 +91,7 @@ namespace EvreTix.WebSite.User.UserZone.Pic
             {
                 string filePath3 = UpPic3.PostedFile.FileName;  //获得该文件的绝对路径名    
                 int start3 = filePath3.LastIndexOf("\\");        // 获取文件名的起始位置
-                string fileName3 = filePath3.Substring(start3 + 1);   //获取文件名
+                string fileName3 = System.IO.Path.GetFileName(filePath3.Substring(start3 + 1));   //获取文件名
                 string path3 = jpamag + "\\" + fileName3;  //文件保存位置
                 UpPic3.PostedFile.SaveAs(path3);
                 WriteToXML(fileName3);
@@ -86,7 +100,7 @@ namespace EvreTix.WebSite.User.UserZone.Pic
             {
                 string filePath4 = UpPic4.PostedFile.FileName;  //获得该文件的绝对路径名    
                 int start4 = filePath4.LastIndexOf("\\");        // 获取文件名的起始位置
-                string fileName4 = filePath4.Substring(start4 + 1);   //获取文件名
+                string fileName4 = System.IO.Path.GetFileName(filePath4.Substring(start4 + 1));   //获取文件名
                 string path4 = jpamag + "\\" + fileName4;  //文件保存位置
                 UpPic4.PostedFile.SaveAs(path4);
                 WriteToXML(fileName4);
@@ -95,7 +109,7 @@ namespace EvreTix.WebSite.User.UserZone.Pic
             {
                 string filePath5 = UpPic5.PostedFile.FileName;  //获得该文件的绝对路径名    
                 int start5 = filePath5.LastIndexOf("\\");        // 获取文件名的起始位置
-                string fileName5 = filePath5.Substring(start5 + 1);   //获取文件名
+                string fileName5 = System.IO.Path.GetFileName(filePath5.Substring(start5 + 1));   //获取文件名
                 string path5 = jpamag + "\\" + fileName5;  //文件保存位置
                 UpPic5.PostedFile.SaveAs(path5);
                 WriteToXML(fileName5);
