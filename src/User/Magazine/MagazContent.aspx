@@ -14,10 +14,10 @@
         </ItemTemplate>
     </asp:DataList>
     共<asp:Label ID="Allnum" runat="server" />张图片
-    <asp:Label ID="Toppage" runat="server" /> <asp:Label ID="Nextpage" runat="server" />
+    <asp:Label ID="Toppage" runat="server" /> <asp:Label ID="Uppage" runat="server" />
     <asp:Label ID="Downpage" runat="server" /> <asp:Label ID="Endpage" runat="server" />
-    第<asp:Label ID="Nowpage" runat="server" />/<asp:Label ID="PageSize" runat="server" />页，
-    每页<asp:Label ID="pagess" runat="server" />张，转到
+    第<asp:Label ID="Nowpage" runat="server" />/<asp:Label ID="Sumpage" runat="server" />页，
+    每页<asp:Label ID="PageSize" runat="server" />张，转到
     <asp:DropDownList ID="DropDownList1" runat="server" AutoPostBack="true" OnSelectedIndexChanged="DropDownList1_SelectedIndexChanged" />页<br />
     <asp:Button ID="delet" runat="server" Text="删除杂志" OnClick="delet_Click" />
     <asp:Button ID="BT_Upload" runat="server" Text="上传图片" OnClick="BT_Upload_Click" />

@@ -112,15 +112,15 @@ public partial class User_Magazine_MagazContent : System.Web.UI.Page
         DL_ShowMaga.DataBind();
         Num = PDS.Count.ToString();
         Allnum.Text = PDS.DataSourceCount.ToString();//图片总数
-        int sumpage, nowpage, downpage, uppage;
+        int sumpage, uppage, downpage, endpage;
 
         sumpage = PDS.PageCount;//页面总数
 
-        nowpage = i - 1;//上一页  i为传来的CurrentPage值
+        uppage = i - 1;//上一页  i为传来的CurrentPage值
 
         downpage = i + 1;//下一页
 
-        uppage = sumpage;//尾页
+        endpage = sumpage;//尾页
 
         if (sumpage <= i)
         {
@@ -131,25 +131,25 @@ public partial class User_Magazine_MagazContent : System.Web.UI.Page
         {
             Downpage.Enabled = true;
         }
-        if (nowpage <= 0)
+        if (uppage <= 0)
         {
-            nowpage = 0;
-            Nextpage.Enabled = false;
+            uppage = 0;
+            Uppage.Enabled = false;
         }
         else
         {
-            Nextpage.Enabled = true;
+            Uppage.Enabled = true;
         }
 
         /*******菜单按钮********/
 
         Toppage.Text = "<a href=?CurrentPage=" + 0 + "&id=" + id + ">首页</a>";
-        Nextpage.Text = "<a href=?Currentpage=" + nowpage.ToString() + "&id=" + id + ">上一页</a>";
+        Uppage.Text = "<a href=?Currentpage=" + uppage.ToString() + "&id=" + id + ">上一页</a>";
         Downpage.Text = "<a href=?Currentpage=" + downpage.ToString() + "&id=" + id + ">下一页</a>";
-        Endpage.Text = "<a href=?Currentpage=" + uppage.ToString() + "&id=" + id + ">尾页</a>";
+        Endpage.Text = "<a href=?Currentpage=" + endpage.ToString() + "&id=" + id + ">尾页</a>";
         Nowpage.Text = i.ToString();
-        PageSize.Text = sumpage.ToString();
-        pagess.Text = PDS.PageSize.ToString();
+        Sumpage.Text = sumpage.ToString();
+        PageSize.Text = PDS.PageSize.ToString();
         for (int a = 1; a <= sumpage; a++)
         {
             DropDownList1.Items.Add(a.ToString());
