@@ -108,8 +108,7 @@ public partial class User_Magazine_AddMagazPic : System.Web.UI.Page
             magaz.ID = DataConverter.CLng(id);
             magaz.IsOpen = DataConverter.CLng(Request["isOpen"]);
             magaz.Magclass = magazineclass.Text;
-            bool IsU = umaga.GetUpdata(magaz);
-            if (IsU == true)
+            if (umaga.GetUpdata(magaz))
             {
                 Response.Write("<script>alert('修改成功！');location.href='AddMagazine.aspx';</script>");
             }

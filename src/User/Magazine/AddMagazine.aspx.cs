@@ -76,8 +76,7 @@ public partial class User_Magazine_AddMagazine : System.Web.UI.Page
     {
         if (path == "")
         {
-            string huan = "/UploadFiles/nopic.gif";
-            return huan;
+            return "/UploadFiles/nopic.gif";
         }
         else
         {

@@ -131,7 +131,7 @@ namespace EvreTix.WebSite.User.UserZone.Pic
             XmlText ChildNode = xmldoc.CreateTextNode("");
             project.AppendChild(ChildNode);
             project.SetAttribute("name", "", picname);
-            xmldoc.ChildNodes.Item(1).AppendChild(project);
+            xmldoc.DocumentElement.AppendChild(project);
             xmldoc.Save(this.Request.PhysicalApplicationPath + dapicp.Rows[0]["Url"] + "\\FileName.xml");  //保存修改之后的XML文件 
         }
 
